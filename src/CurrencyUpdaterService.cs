@@ -69,9 +69,9 @@ namespace Currency_Updater_Service
         {
             CurrencyHelper.DataLayer.AddCurrencyLog("Elapsed");
 
-            // CodeBase is a URI; only the "file:\\" prefix left by GetDirectoryName is stripped,
-            // so the result is a plain local folder holding the *.cnn files.
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:\\", "");
+            // CodeBase is a URI; GetDirectoryName leaves "file:\C:\..." on Windows and "file:/..." under
+            // Mono, so stripping "file:" and a leading "\" gives the plain local folder of the *.cnn files.
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Replace("file:", "").TrimStart('\\');
             string[] files = Directory.GetFiles(path, "*.cnn");
             for (int i = 0; i < files.Count(); i++)
             {
