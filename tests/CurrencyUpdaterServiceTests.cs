@@ -44,9 +44,9 @@ namespace Currency_Updater_Service.Tests
         public void TickInsertsTheDaysRatesOnceAndLogsErrors()
         {
             File.WriteAllText(String.Format(ConfigurationManager.AppSettings["RatesUrl"], DateTime.Now), "<Tarih_Date><Currency CurrencyCode=\"JPY\"><Unit>100</Unit><ForexBuying>27.35</ForexBuying></Currency><Currency CurrencyCode=\"XDR\"><Unit>1</Unit><ForexBuying /></Currency></Tarih_Date>");
-            string cnn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nav.cnn");
+            string dir = AppDomain.CurrentDomain.BaseDirectory, cnn = Path.Combine(dir, "nav.cnn");
             File.WriteAllText(cnn, Cnn + "\nCRONUS");
-            File.WriteAllText(cnn.Replace("nav", "down"), Cnn + "Port=1;\nCRONUS");
+            File.WriteAllText(Path.Combine(dir, "down.cnn"), Cnn + "Port=1;\nCRONUS");
             using (OdbcConnection db = new OdbcConnection(Cnn))
             {
                 db.Open();
