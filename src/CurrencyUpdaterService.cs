@@ -27,7 +27,6 @@ namespace Currency_Updater_Service
         protected override void OnStart(string[] args)
         {
             double minutes = 60.0;
-            minutes = 60;
             // Minutes to milliseconds: 60 becomes 3,600,000, one hour.
             minutes = minutes * 1000;
             minutes = minutes * 60;
